@@ -14,6 +14,7 @@ public class CommonPopupManger
     GameObject pCp_SingleText;
     GameObject pCp_Error;
     GameObject pCp_Confirm;
+    GameObject pCp_CrossPromo;
 
     // register this with an event that want to open the common popup
     public delegate void dOnPopupClosed();
@@ -36,6 +37,7 @@ public class CommonPopupManger
         pCp_SingleText = Resources.Load("Cp_SingleText") as GameObject;
         pCp_Error = Resources.Load("Cp_Error") as GameObject;
         pCp_Confirm = Resources.Load("Cp_Confirm") as GameObject;
+        pCp_CrossPromo = Resources.Load("Cp_CrossPromo") as GameObject;
 
         // An exception here escapes the Instance getter before assignment, so instance stays null
         // and the next access tries to load everything again.
@@ -62,6 +64,11 @@ public class CommonPopupManger
         if (pCp_Confirm == null)
         {
             throw new System.NullReferenceException(string.Format("pCp_ConfirmError == null"));
+        }
+
+        if (pCp_CrossPromo == null)
+        {
+            throw new System.NullReferenceException(string.Format("pCp_CrossPromo == null"));
         }
     }
 
@@ -232,6 +239,42 @@ public class CommonPopupManger
         x.setDesc(desc);
         x.OnOkPressed = okCb;
         x.OnCancelPressed = cancelCb;
+        isPopupOpen = true;
+    }
+
+
+    /// <summary>
+    /// throw up a cross promotion popup, a header with a close button over a web view's page.
+    /// </summary>
+    /// <param name="headerSize">Height of the header in pixels, the web view's top margin</param>
+    /// <param name="closeCb">Function to run after you click the Close button</param>
+    /// <param name="inputCb">Function that gets every input on the page</param>
+    public void throwCrossPromo(int headerSize, Cp_CrossPromo.dOnClosePressed closeCb, EZInputDelegate inputCb)
+    {
+        // remove existing Popup
+        if (actualBasePopup != null)
+        {
+            GameObject.Destroy(actualBasePopup);
+        }
+
+        // create the popup!
+        actualBasePopup = GameObject.Instantiate(pCommonPopup) as GameObject;
+        actualBasePopup.transform.localPosition = popupPos;
+        if (GfxSettings.HudMode == eHudMode.mobile)
+        {
+            actualBasePopup.transform.localScale = new Vector3(2, 2, 1);
+        }
+
+        // insert the actual popup!
+        content = GameObject.Instantiate(pCp_CrossPromo) as GameObject;
+        content.transform.parent = actualBasePopup.transform;
+        content.transform.localPosition = Vector3.zero;
+
+        // set the header and the callbacks
+        Cp_CrossPromo x = content.GetComponent<Cp_CrossPromo>();
+        x.setHeader(headerSize);
+        x.OnClosePressed = closeCb;
+        x.OnPageInput = inputCb;
         isPopupOpen = true;
     }
 

@@ -178,7 +178,7 @@ public class Crosspromo : MonoBehaviour {
 		if(startCount == 1)
 		{
 			startCount = PlayerPrefs.GetInt("StartCount",0) + 1;
-			CommonPopupManager.Instance.throwCrossPromo(headerSize, OnCloseWebview, OnClickWebview);
+			CommonPopupManger.Instance.throwCrossPromo(headerSize, OnCloseWebview, OnClickWebview);
 			CreateWebView(url + crosspromoFirstURL);
 			yield return new WaitForSeconds(0.5f);
 			webViewObject.SetVisibility(true);
@@ -199,7 +199,7 @@ public class Crosspromo : MonoBehaviour {
 	{
 		if(hasCrosspromoList)
 		{
-			CommonPopupManager.Instance.throwCrossPromo(headerSize, OnCloseWebview, OnClickWebview);
+			CommonPopupManger.Instance.throwCrossPromo(headerSize, OnCloseWebview, OnClickWebview);
 
 			string url = string.Format(crosspromoURL, game_id, device_id, platform_name, platform_type, os_version, game_version);
 			Debug.Log(url);
@@ -239,7 +239,8 @@ public class Crosspromo : MonoBehaviour {
 		Debug.Log("DESTROY!!!");
 		isCrosspromoOpen = true;
 		webViewObject.SetVisibility(false);
-		CommonPopupManager.Instance.closePopup();
+		CommonPopupManger.Instance.closePopup();
+		Time.timeScale = 1;
 		yield return null;
 		webViewObject = null;
 		yield return new WaitForSeconds(5.0f);
@@ -288,7 +289,7 @@ public class Crosspromo : MonoBehaviour {
 		PlayerCommon.DisplayTokenCounter ();
 
 		Debug.Log("Webview closed!");
-		CommonPopupManager.Instance.closePopup();
+		CommonPopupManger.Instance.closePopup();
 		webViewObject.SetVisibility(false);
 		isCrosspromoOpen = false;
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
