@@ -145,7 +145,7 @@ public class CrosspromoTests : SceneTest
 
         crosspromo.StartCoroutine(crosspromo.OpenBrowser("http://example.com/"));
         Engine.Step();
-        Object.DestroyImmediate(view.gameObject);
+        Object.DestroyImmediate(view.gameObject); // the view that OpenBrowser let go
         Engine.Focus(true);
         Assert.Equal(PromoPage, View.url);
     }

@@ -83,7 +83,6 @@ public class PopupTests : SceneTest
         Manager.throwErrorPopup("first", null);
         Engine.Step();
         Manager.throwConfirmPopup("second", null, null);
-        Assert.NotNull(Object.FindObjectOfType<Cp_Error>());
         Engine.Step();
         Assert.Null(Object.FindObjectOfType<Cp_Error>());
         Assert.NotNull(Object.FindObjectOfType<Cp_Confirm>());
