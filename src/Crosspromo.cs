@@ -25,7 +25,7 @@ public class Crosspromo : MonoBehaviour {
 	private static string game_version_andriodPhone = "1.5";
 	private static string game_version_andriodTablet = "1.5";
 	private static string game_name;
-	private static string game_version;
+	private static string game_version = "";
 	private static string opengl;
 	private static string device;
 	private static string width;
@@ -184,7 +184,7 @@ public class Crosspromo : MonoBehaviour {
 			webViewObject.SetVisibility(true);
 			Time.timeScale = 0;
 		
-			yield return new WaitForSeconds(3);
+			yield return new WaitForSecondsRealtime(3);
 			webViewObject.SetVisibility(false);
 			Time.timeScale = 1;
 		}
@@ -242,6 +242,7 @@ public class Crosspromo : MonoBehaviour {
 		CommonPopupManger.Instance.closePopup();
 		Time.timeScale = 1;
 		yield return null;
+		Destroy(webViewObject.gameObject);
 		webViewObject = null;
 		yield return new WaitForSeconds(5.0f);
 		Application.OpenURL(url);
@@ -293,7 +294,7 @@ public class Crosspromo : MonoBehaviour {
 		webViewObject.SetVisibility(false);
 		isCrosspromoOpen = false;
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
-		DestroyImmediate(webViewObject);
+		DestroyImmediate(webViewObject.gameObject);
 
 		Time.timeScale = 1;
 	}

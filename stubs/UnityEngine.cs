@@ -134,6 +134,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    // counts unscaled time; a subclass here only to share the frame loop's wait
+    public class WaitForSecondsRealtime : WaitForSeconds { public WaitForSecondsRealtime(float seconds) : base(seconds) { } }
+
     public static class Resources
     {
         // reads Resources/NAME.prefab beside the program; the loaded prefab is not in the scene
@@ -209,12 +212,12 @@ namespace UnityEngine
     // the frame loop, the host's part
     public static class Engine
     {
-        class Routine { public MonoBehaviour owner; public IEnumerator body; public double until; }
+        class Routine { public MonoBehaviour owner; public IEnumerator body; public double until; public bool real; }
 
         internal static readonly List<MonoBehaviour> added = new List<MonoBehaviour>(), behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> doomed = new List<Object>();
         static readonly List<Routine> routines = new List<Routine>();
-        static double scaledTime;
+        static double scaledTime, realTime;
 
         internal static Type FindType(string name)
         {
@@ -238,7 +241,8 @@ namespace UnityEngine
         {
             if (!routine.body.MoveNext()) return false;
             var wait = routine.body.Current as WaitForSeconds;
-            routine.until = scaledTime + (wait == null ? 0 : wait.seconds);
+            routine.real = wait is WaitForSecondsRealtime;
+            routine.until = (routine.real ? realTime : scaledTime) + (wait == null ? 0 : wait.seconds);
             return true;
         }
 
@@ -246,6 +250,7 @@ namespace UnityEngine
         public static void Step()
         {
             scaledTime += Time.timeScale / 60.0;
+            realTime += 1 / 60.0;
             var due = routines.ToList();
             var fresh = added.ToList();
             added.Clear();
@@ -254,7 +259,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b == null);
             foreach (var routine in due)
             {
-                if (routine.owner == null || (routine.until <= scaledTime && !Resume(routine))) routines.Remove(routine);
+                if (routine.owner == null || (routine.until <= (routine.real ? realTime : scaledTime) && !Resume(routine))) routines.Remove(routine);
             }
             var dying = doomed.ToList();
             doomed.Clear();

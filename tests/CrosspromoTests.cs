@@ -87,6 +87,9 @@ public class CrosspromoTests : SceneTest
         Assert.Equal(PromoPage + "/thanks", View.url);
         Assert.True(View.visible);
         Assert.Equal(0, Time.timeScale);
+        Engine.Run(3);
+        Assert.False(View.visible);
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]
@@ -145,7 +148,6 @@ public class CrosspromoTests : SceneTest
 
         crosspromo.StartCoroutine(crosspromo.OpenBrowser("http://example.com/"));
         Engine.Step();
-        Object.DestroyImmediate(view.gameObject); // the view that OpenBrowser let go
         Engine.Focus(true);
         Assert.Equal(PromoPage, View.url);
     }
