@@ -43,32 +43,32 @@ public class CommonPopupManger
         // and the next access tries to load everything again.
         if (pCommonPopup == null)
         {
-            throw new System.NullReferenceException(string.Format("pCommonPopup == null"));
+            throw new System.NullReferenceException("pCommonPopup == null");
         }
 
         if (pCp_TextInput == null)
         {
-            throw new System.NullReferenceException(string.Format("pCp_TextInput == null"));
+            throw new System.NullReferenceException("pCp_TextInput == null");
         }
 
         if (pCp_SingleText == null)
         {
-            throw new System.NullReferenceException(string.Format("pCp_SingleText == null"));
+            throw new System.NullReferenceException("pCp_SingleText == null");
         }
 
         if (pCp_Error == null)
         {
-            throw new System.NullReferenceException(string.Format("pCp_Error == null"));
+            throw new System.NullReferenceException("pCp_Error == null");
         }
 
         if (pCp_Confirm == null)
         {
-            throw new System.NullReferenceException(string.Format("pCp_ConfirmError == null"));
+            throw new System.NullReferenceException("pCp_ConfirmError == null");
         }
 
         if (pCp_CrossPromo == null)
         {
-            throw new System.NullReferenceException(string.Format("pCp_CrossPromo == null"));
+            throw new System.NullReferenceException("pCp_CrossPromo == null");
         }
     }
 
