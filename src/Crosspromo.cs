@@ -46,7 +46,7 @@ public class Crosspromo : MonoBehaviour {
 		{
 			btn_Crosspromo.transform.localScale = scaleVector;
 			Vector3 currPos = btn_Crosspromo.transform.localPosition;
-			btn_Crosspromo.transform.localPosition = new Vector3(currPos.x * 1.25f,currPos.y * 1.25f - 108f,currPos.z * 1.25f);
+			btn_Crosspromo.transform.localPosition = new Vector3(currPos.x * scaleVector.x,currPos.y * scaleVector.y - 108f,currPos.z * scaleVector.z);
 		}
 	}
     
@@ -370,10 +370,10 @@ public class Crosspromo : MonoBehaviour {
 		if(graphicsVersion.StartsWith("opengl es "))
 		{
 			graphicsVersion = graphicsVersion.Replace("opengl es ", string.Empty);
-			int dash = graphicsVersion.IndexOf(" ");
-			if(dash > 0)
+			int space = graphicsVersion.IndexOf(" ");
+			if(space > 0)
 			{
-				graphicsVersion = graphicsVersion.Substring(0, dash);
+				graphicsVersion = graphicsVersion.Substring(0, space);
 			}
 			return graphicsVersion;
 		}
@@ -387,10 +387,10 @@ public class Crosspromo : MonoBehaviour {
 		os = os.Replace("iphone os ", string.Empty);
 		os = os.Replace("mac os x ", string.Empty);
 		
-		int dash = os.IndexOf(" ");
-		if(dash > 0)
+		int space = os.IndexOf(" ");
+		if(space > 0)
 		{
-			os = os.Substring(0, dash);
+			os = os.Substring(0, space);
 		}
 
 		Debug.Log(os);
@@ -399,8 +399,6 @@ public class Crosspromo : MonoBehaviour {
 	
 	public static string GetDeviceName()
 	{
-		string device = string.Empty;
-		
-		return device;
+		return string.Empty;
 	}
 }
