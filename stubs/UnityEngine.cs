@@ -237,12 +237,15 @@ namespace UnityEngine
             if (Resume(routine)) routines.Add(routine);
         }
 
+        // the clock the routine waits on
+        static double Now(Routine routine) { return routine.real ? realTime : scaledTime; }
+
         static bool Resume(Routine routine)
         {
             if (!routine.body.MoveNext()) return false;
             var wait = routine.body.Current as WaitForSeconds;
             routine.real = wait is WaitForSecondsRealtime;
-            routine.until = (routine.real ? realTime : scaledTime) + (wait == null ? 0 : wait.seconds);
+            routine.until = Now(routine) + (wait == null ? 0 : wait.seconds);
             return true;
         }
 
@@ -259,7 +262,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b == null);
             foreach (var routine in due)
             {
-                if (routine.owner == null || (routine.until <= (routine.real ? realTime : scaledTime) && !Resume(routine))) routines.Remove(routine);
+                if (routine.owner == null || (routine.until <= Now(routine) && !Resume(routine))) routines.Remove(routine);
             }
             var dying = doomed.ToList();
             doomed.Clear();
